@@ -75,7 +75,7 @@ namespace VALNOLIA.SharePoint.Workflow {
                     if (commandEventArgs.CommandName == "Cancel") {
                         CancelAssociation();
                     } else if (commandEventArgs.CommandName == "Commit") {
-                        WorkflowDataControl<ConfigurationData, ConfigurationMetaData> wdctl = this.FormPlaceHolder.GetWorkflowControl<ConfigurationData, ConfigurationMetaData>();
+                        WorkflowDataControl<ConfigurationData, ConfigurationMetaData> wdctl = this.FormPlaceHolder.GetWorkflowControl();
                         // SaveData builds the configuration from the command argument.
                         // CommitAssociation writes it and redirects.
                         CommitAssociation(wdctl.SaveData(commandEventArgs.CommandArgument));

@@ -229,7 +229,7 @@ namespace VALNOLIA.SharePoint.Workflow
         {
             get
             {
-                return QueryStringParser.GetParameter("AutoStartCreate", true, new OnOffConverter());
+                return QueryStringParser.GetParameter<bool>("AutoStartCreate", true, new OnOffConverter());
             }
         }
 
@@ -243,7 +243,7 @@ namespace VALNOLIA.SharePoint.Workflow
         {
             get
             {
-                return QueryStringParser.GetParameter("AutoStartChange", true, new OnOffConverter());
+                return QueryStringParser.GetParameter<bool>("AutoStartChange", true, new OnOffConverter());
             }
         }
 
@@ -255,7 +255,7 @@ namespace VALNOLIA.SharePoint.Workflow
         {
             get
             {
-                return QueryStringParser.GetParameter("AllowManual", true, new OnOffConverter());
+                return QueryStringParser.GetParameter<bool>("AllowManual", true, new OnOffConverter());
             }
         }
 

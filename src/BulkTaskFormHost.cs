@@ -110,7 +110,7 @@ namespace VALNOLIA.SharePoint.Workflow {
                     if (commandEventArgs.CommandName == "Cancel") {
                         CancelTaskItems();
                     } else if (commandEventArgs.CommandName == "Commit") {
-                        WorkflowDataControl<TaskItemCollection, BulkTaskMetaData> wdctl = this.FormPlaceHolder.GetWorkflowControl<TaskItemCollection, BulkTaskMetaData>();
+                        WorkflowDataControl<TaskItemCollection, BulkTaskMetaData> wdctl = this.FormPlaceHolder.GetWorkflowControl();
                         // SaveData builds the edited collection from the command argument.
                         // CommitTaskItems writes it and redirects.
                         CommitTaskItems(wdctl.SaveData(commandEventArgs.CommandArgument));

@@ -2,7 +2,7 @@ using System;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.Workflow;
-using VALNOLIA.SharePoint.Workflow.Web.Site;
+using Microsoft.SharePoint.WebControls;
 
 namespace VALNOLIA.SharePoint.Workflow
 {

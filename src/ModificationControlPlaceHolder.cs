@@ -1,10 +1,8 @@
 using System.ComponentModel;
 using System.Security.Permissions;
 using Microsoft.SharePoint.Administration;
-using Microsoft.SharePoint.Navigation;
 using Microsoft.SharePoint.Security;
 using Microsoft.SharePoint.Utilities;
-using Microsoft.SharePoint.WebPartPages;
 using Microsoft.SharePoint.WebControls;
 using System.Diagnostics.CodeAnalysis;
 

@@ -73,7 +73,7 @@ namespace VALNOLIA.SharePoint.Workflow {
                     if (commandEventArgs.CommandName == "Cancel") {
                         CancelModification();
                     } else if (commandEventArgs.CommandName == "Commit") {
-                        WorkflowDataControl<ModificationData, ModificationMetaData> wdctl = this.FormPlaceHolder.GetWorkflowControl<ModificationData, ModificationMetaData>();
+                        WorkflowDataControl<ModificationData, ModificationMetaData> wdctl = this.FormPlaceHolder.GetWorkflowControl();
                         // SaveData builds the modification data from the command argument.
                         // CommitModification applies it.
                         CommitModification(wdctl.SaveData(commandEventArgs.CommandArgument));

@@ -51,7 +51,7 @@ namespace VALNOLIA.SharePoint.Workflow
             string value = HttpContext.Current.Request.Params[name];
 
             T result;
-            if (allowNull || !string.IsNullOrEmpty(name))
+            if (allowNull || !string.IsNullOrEmpty(value))
             {
                 // The converter must accept strings before any conversion is attempted. Otherwise
                 // the type itself is reported as the problem rather than the parameter.

@@ -70,7 +70,7 @@ namespace VALNOLIA.SharePoint.Workflow
     }
 
     /// <typeparam name="TData">Workflow serialized data type</typeparam>
-    interface IWorkflowDataPage<TData> where TData : class
+    interface IWorkflowDataPage<TData> : IWorkflowPage where TData : class
     {
         /// <summary>
         /// Returns the page's workflow data as the class type TData, so it can be null.

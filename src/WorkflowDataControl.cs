@@ -8,7 +8,7 @@ namespace VALNOLIA.SharePoint.Workflow
     /// The base class for a workflow control that handles a piece of data as defined
     /// by <typeparamref name="TData"/>.
     /// </summary>
-    public abstract class WorkflowDataControl<TData> : WorkflowControl
+    public abstract class WorkflowDataControl<TData> : WorkflowControl where TData : class
     {
         /// <summary>
         /// Set only in OnInit; OnLoad and GetData assume OnInit has already run.

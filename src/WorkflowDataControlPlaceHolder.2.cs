@@ -9,7 +9,7 @@ namespace VALNOLIA.SharePoint.Workflow
     /// a workflow control can be added to a page without the page being explicitly
     /// derived from the data control's type.
     /// </summary>
-    public class WorkflowDataControlPlaceHolder<TData> : WorkflowControlPlaceHolder
+    public class WorkflowDataControlPlaceHolder<TData> : WorkflowControlPlaceHolder where TData : class
     {
         /// <summary>
         /// Overrides <see cref="WorkflowControlPlaceHolder.OnInit"/>.
@@ -37,7 +37,7 @@ namespace VALNOLIA.SharePoint.Workflow
             }
 
             // Get the serialization mode for the workflow page, if any
-            string serializationMode = this.LookupMetadata(iDataPage.WorkflowTemplate, iDataPage.PageType, "SerializationMode", true);
+            string serializationMode = WorkflowConfiguration.LookupMetadata(iDataPage.WorkflowTemplate, iDataPage.WorkflowMetaData.PageType, this.PlaceHolderType, this.Location, "SerializationMode", false);
 
             // Search for an association override if the base association returned
             // no association
@@ -45,7 +45,7 @@ namespace VALNOLIA.SharePoint.Workflow
             {
                 // The first lookup passes true and the second false; the false lookup is consulted
                 // only when the first returns null or empty.
-                serializationMode = this.LookupMetadata(iDataPage.WorkflowTemplate, iDataPage.PageType, "SerializationMode", false);
+                serializationMode = WorkflowConfiguration.LookupMetadata(iDataPage.WorkflowTemplate, iDataPage.WorkflowMetaData.PageType, null, this.Location, "SerializationMode", false);
             }
 
             // Did we find anything?

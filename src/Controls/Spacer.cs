@@ -1,3 +1,5 @@
+[assembly: System.Web.UI.WebResource("VALNOLIA.SharePoint.Workflow.Controls.BLANK.GIF", "image/gif")]
+
 namespace VALNOLIA.SharePoint.Workflow.Controls
 {
     using System.Web.UI;
