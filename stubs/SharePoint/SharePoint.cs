@@ -91,7 +91,8 @@ namespace Microsoft.SharePoint
     }
 
     /// <summary>
-    /// The context of a request: the host's site, and the list and item named by the request's List and ID parameters.
+    /// The context of a request: the host's site, and the list and item named by the request's List and ID parameters
+    /// (the list also by a view's path, /Lists/Title/...).
     /// </summary>
     public class SPContext
     {
@@ -101,10 +102,14 @@ namespace Microsoft.SharePoint
         {
             Web = web;
             Guid listId;
+            string[] path = request.Path.Split('/');
             if (Guid.TryParse(request.QueryString["List"], out listId))
-            {
-                ListId = listId;
                 List = web.Lists[listId];
+            else if (path.Length > 3 && path[1] == "Lists")
+                List = web.Lists[path[2]];
+            if (List != null)
+            {
+                ListId = List.ID;
                 int itemId;
                 if (int.TryParse(request.QueryString["ID"], NumberStyles.Integer, CultureInfo.InvariantCulture, out itemId))
                     ListItem = List.GetItemById(itemId);
@@ -395,7 +400,7 @@ namespace Microsoft.SharePoint
         {
             if (id == null || !id.StartsWith("0x", StringComparison.OrdinalIgnoreCase) || !id.Substring(2).All(Uri.IsHexDigit))
                 throw new ArgumentException("Invalid content type id '" + id + "'.");
-            _id = id.ToUpperInvariant();
+            _id = "0x" + id.Substring(2).ToUpperInvariant();
         }
 
         public bool IsChildOf(SPContentTypeId id)
