@@ -24,7 +24,12 @@ namespace Microsoft.SharePoint.WebControls
         protected override void OnPreInit(EventArgs e)
         {
             if (!Web.DoesUserHavePermissions(RightsRequired))
-                throw new HttpException(403, "Access denied.");
+            {
+                Response.Clear();
+                Response.StatusCode = 403;
+                Response.Write("Access denied.");
+                Response.End();
+            }
             base.OnPreInit(e);
         }
     }
