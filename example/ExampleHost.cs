@@ -81,7 +81,7 @@ namespace VALNOLIA.SharePoint.Workflow.Example
             AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
             {
                 string file = Path.Combine(directory, new AssemblyName(e.Name).Name + ".dll");
-                return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+                return File.Exists(file) ? Assembly.Load(File.ReadAllBytes(file)) : null;
             };
         }
 

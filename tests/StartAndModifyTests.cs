@@ -85,5 +85,28 @@ namespace VALNOLIA.SharePoint.Workflow.Tests
             Assert.Equal("/Lists/Documents/AllItems.aspx", done.Header("Location"));
             Assert.Equal(12, _site.Call(() => ModificationData.CreateUsingStringData(new SPWorkflow(ExampleSite.Web, ExampleSite.Workflow.InstanceId).ModificationData).GetTypedData<ApprovalSettings>().Days));
         }
+
+        [Fact]
+        public void StartAndModificationRefuseNullData()
+        {
+            Assert.Throws<ArgumentNullException>(() => new StartPage().Commit());
+            Assert.Throws<ArgumentNullException>(() => new ModifyPage().Commit());
+        }
+
+        private class StartPage : InstantiationFormHost
+        {
+            public void Commit()
+            {
+                CommitInstantiation(null);
+            }
+        }
+
+        private class ModifyPage : ModificationFormHost
+        {
+            public void Commit()
+            {
+                CommitModification(null);
+            }
+        }
     }
 }

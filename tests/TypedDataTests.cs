@@ -25,5 +25,18 @@ namespace VALNOLIA.SharePoint.Workflow.Tests
             Assert.Equal(3, back.Days);
             Assert.Equal(mode == SerializationMode.Xml, data.NativeData.StartsWith("<?xml", StringComparison.Ordinal));
         }
+
+        [Fact]
+        public void EmptyDataReadsAsNullAndNullDataIsRefused()
+        {
+            Assert.Null(ConfigurationData.CreateUsingStringData(null).GetTypedData<Approval>());
+            Assert.Null(ModificationData.CreateUsingStringData(string.Empty).GetTypedData<Approval>(SerializationMode.Binary));
+            Assert.Throws<ArgumentNullException>(() => ConfigurationData.CreateUsingTypedData<Approval>(null));
+            Assert.Throws<ArgumentNullException>(() => ModificationData.CreateUsingTypedData<Approval>(null, SerializationMode.Binary));
+
+            ModificationData data = ModificationData.CreateUsingStringData(null);
+            data.AssignTypedData(new Approval { Days = 4 }, SerializationMode.Binary);
+            Assert.Equal(4, data.GetTypedData<Approval>(SerializationMode.Binary).Days);
+        }
     }
 }

@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="VALNOLIA.SharePoint.Workflow.Example.ModificationForm" %>
-<wf:InputForm runat="server">
+<wf:InputForm CellPadding="0" runat="server">
   <wf:InputFormSection Title="Deadline" Description="Give the approvers more days." runat="server">
     <ContentTemplate>
       <wf:InputFormControl LabelText="Days to approve" runat="server">

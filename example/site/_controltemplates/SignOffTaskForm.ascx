@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="VALNOLIA.SharePoint.Workflow.Example.TaskForm" %>
-<wf:InputForm runat="server">
+<wf:InputForm CellPadding="0" runat="server">
   <wf:InputFormSection Title="Sign-off" runat="server">
     <DescriptionTemplate>Due on <asp:Literal ID="DueDate" runat="server" />.</DescriptionTemplate>
     <ContentTemplate>

@@ -1,5 +1,5 @@
 <%@ Control Language="C#" Inherits="VALNOLIA.SharePoint.Workflow.Example.ApprovalSettingsForm" %>
-<wf:InputForm runat="server">
+<wf:InputForm CellPadding="0" runat="server">
   <wf:InputFormSection Title="Approver" Description="Who approves this document, and in how many days." runat="server">
     <ContentTemplate>
       <wf:InputFormControl LabelText="Approver" ExampleText="For example: manager" runat="server">
