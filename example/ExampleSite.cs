@@ -38,9 +38,9 @@ namespace VALNOLIA.SharePoint.Workflow.Example
             Web = Site.RootWeb;
             SPContext.HostSite = Site;
 
-            SPContentType siteDocument = Web.AvailableContentTypes.Add(new SPContentType(DocumentTypeId, "Document"));
-            Web.AvailableContentTypes.Add(new SPContentType(new SPContentTypeId("0x0108"), "Task"));
-            Web.AvailableContentTypes.Add(new SPContentType(SPBuiltInContentTypeId.WorkflowTask, "Workflow Task"));
+            SPContentType siteDocument = Web.ContentTypes.Add(new SPContentType(DocumentTypeId, "Document"));
+            Web.ContentTypes.Add(new SPContentType(new SPContentTypeId("0x0108"), "Task"));
+            Web.ContentTypes.Add(new SPContentType(SPBuiltInContentTypeId.WorkflowTask, "Workflow Task"));
 
             Approval = new SPWorkflowTemplate(TemplateId, "Approval");
             Approval["Association_FormUrl"] = "~/_controltemplates/AssociationForm.ascx";

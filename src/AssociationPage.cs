@@ -309,11 +309,12 @@ namespace VALNOLIA.SharePoint.Workflow
             get
             {
                 // The content type is looked up once and cached. It stays null for other
-                // association types.
+                // association types. It comes from the web's own content types, because those
+                // from AvailableContentTypes are read-only and take no association.
                 if (this._contentType == null && this.WorkflowAssociationType == AssociationType.ContentType)
                 {
                     var contentTypeId = new SPContentTypeId(this.ContentTypeID);
-                    this._contentType = this.Web.AvailableContentTypes[contentTypeId];
+                    this._contentType = this.Web.ContentTypes[contentTypeId];
                 }
 
                 return this._contentType;

@@ -49,10 +49,10 @@ namespace VALNOLIA.SharePoint.Workflow {
         protected void Associations_ItemDataBound(object sender, RepeaterItemEventArgs e) {
             if (e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem) {
                 SPWorkflowAssociation assoc = e.Item.DataItem as SPWorkflowAssociation;
-                // The association, not its template, supplies the id list here, e.g. "1, 3"
-                // becomes task types 1 and 3 after trimming; a missing value throws a
-                // NullReferenceException and a non-numeric entry a FormatException.
-                string [] taskIds = (assoc["Task_BulkIds"] as string).Split(',');
+                // The base template, which qualified the association, supplies the id list here,
+                // e.g. "1, 3" becomes task types 1 and 3 after trimming; a non-numeric entry
+                // throws a FormatException.
+                string [] taskIds = (assoc.BaseTemplate["Task_BulkIds"] as string).Split(',');
                 List<BulkTaskDefinition> taskDefinitions = new List<BulkTaskDefinition>();
                 foreach (string id in taskIds) {
                     int taskType = int.Parse(id.Trim());

@@ -24,7 +24,11 @@ namespace VALNOLIA.SharePoint.Workflow
         {
             HandleConfigChange(properties, delegate(Collection<SPWebConfigModification> collection, SPWebConfigModification item)
                                             {
-                                                collection.Remove(item);
+                                                // The stored entries are other objects than the one built here, so
+                                                // they are found by name and owner.
+                                                for (int i = collection.Count - 1; i >= 0; i--)
+                                                    if (collection[i].Name == item.Name && collection[i].Owner == item.Owner)
+                                                        collection.RemoveAt(i);
                                             });
         }
 
@@ -41,8 +45,8 @@ namespace VALNOLIA.SharePoint.Workflow
             // Assumes the feature is site-scoped; another scope makes this cast throw.
             SPSite site = (SPSite) properties.Feature.Parent;
             SPWebApplication app = site.WebApplication;
-            // Activation and deactivation build identical modifications so Remove matches the
-            // entry that Add stored.
+            // Activation and deactivation build modifications with the same name and owner, by
+            // which deactivation finds the entries that activation stored.
             SPWebConfigModification modification = CreateModification(properties);
             handler(app.WebConfigModifications, modification);
             // The modification list is persisted on the web application before it is applied to

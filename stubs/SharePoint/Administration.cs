@@ -72,7 +72,7 @@ namespace Microsoft.SharePoint.Administration
         }
     }
 
-    /// <summary>A change to web.config; two are equal when all their properties are.</summary>
+    /// <summary>A change to web.config.</summary>
     public class SPWebConfigModification
     {
         public enum SPWebConfigModificationType
@@ -91,16 +91,5 @@ namespace Microsoft.SharePoint.Administration
         public SPWebConfigModificationType Type { get; set; }
 
         public string Value { get; set; }
-
-        public override bool Equals(object obj)
-        {
-            SPWebConfigModification other = obj as SPWebConfigModification;
-            return other != null && other.Name == Name && other.Path == Path && other.Owner == Owner && other.Type == Type && other.Value == Value;
-        }
-
-        public override int GetHashCode()
-        {
-            return (Name + "|" + Path + "|" + Owner + "|" + Type + "|" + Value).GetHashCode();
-        }
     }
 }

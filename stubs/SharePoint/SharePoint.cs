@@ -62,7 +62,7 @@ namespace Microsoft.SharePoint
             ServerRelativeUrl = "/";
             MasterUrl = "~/_layouts/application.master";
             Lists = new SPListCollection(this);
-            AvailableContentTypes = new SPContentTypeCollection(this);
+            ContentTypes = new SPContentTypeCollection(this);
             WorkflowTemplates = new SPWorkflowTemplateCollection();
             CurrentUserPermissions = SPBasePermissions.FullMask;
         }
@@ -77,7 +77,14 @@ namespace Microsoft.SharePoint
 
         public SPListCollection Lists { get; private set; }
 
-        public SPContentTypeCollection AvailableContentTypes { get; private set; }
+        /// <summary>The content types defined on this web.</summary>
+        public SPContentTypeCollection ContentTypes { get; private set; }
+
+        /// <summary>The content types this web can use, read-only: one taken from here can't be changed.</summary>
+        public SPContentTypeCollection AvailableContentTypes
+        {
+            get { return ContentTypes.AsReadOnly(); }
+        }
 
         public SPWorkflowTemplateCollection WorkflowTemplates { get; private set; }
 
@@ -456,20 +463,37 @@ namespace Microsoft.SharePoint
 
         internal SPWeb ParentWeb { get; set; }
 
+        /// <summary>Whether it was taken from a read-only collection.</summary>
+        internal bool ReadOnlyCopy { get; private set; }
+
+        internal SPContentType AsReadOnly()
+        {
+            return new SPContentType(Id, Name) { WorkflowAssociations = WorkflowAssociations, ParentWeb = ParentWeb, ReadOnlyCopy = true };
+        }
+
+        private void EnsureWritable()
+        {
+            if (ReadOnlyCopy)
+                throw new SPException("The collection cannot be modified.");
+        }
+
         public void AddWorkflowAssociation(SPWorkflowAssociation association)
         {
+            EnsureWritable();
             association.ParentContentType = this;
             WorkflowAssociations.Add(association);
         }
 
         public void UpdateWorkflowAssociation(SPWorkflowAssociation association)
         {
+            EnsureWritable();
             WorkflowAssociations.Update(association);
         }
 
         /// <summary>Pushes this content type's associations to the list content types that derive from it.</summary>
         public void UpdateWorkflowAssociationsOnChildren(bool generateFullChangeList, bool pushDownToContentTypes, bool pushDownToLists)
         {
+            EnsureWritable();
             if (!pushDownToLists)
                 return;
             foreach (SPList list in ParentWeb.Lists)
@@ -481,22 +505,36 @@ namespace Microsoft.SharePoint
 
     public class SPContentTypeCollection : IEnumerable<SPContentType>
     {
-        private readonly List<SPContentType> _contentTypes = new List<SPContentType>();
+        private readonly List<SPContentType> _contentTypes;
         private readonly SPWeb _web;
+        private readonly bool _readOnly;
 
-        internal SPContentTypeCollection(SPWeb web)
+        internal SPContentTypeCollection(SPWeb web) : this(web, new List<SPContentType>(), false)
+        {
+        }
+
+        private SPContentTypeCollection(SPWeb web, List<SPContentType> contentTypes, bool readOnly)
         {
             _web = web;
+            _contentTypes = contentTypes;
+            _readOnly = readOnly;
         }
 
         /// <summary>The content type with that id, or null.</summary>
         public SPContentType this[SPContentTypeId id]
         {
-            get { return _contentTypes.FirstOrDefault(c => c.Id == id); }
+            get { return this.FirstOrDefault(c => c.Id == id); }
+        }
+
+        internal SPContentTypeCollection AsReadOnly()
+        {
+            return new SPContentTypeCollection(_web, _contentTypes, true);
         }
 
         public SPContentType Add(SPContentType contentType)
         {
+            if (_readOnly)
+                throw new SPException("The collection cannot be modified.");
             contentType.ParentWeb = _web;
             _contentTypes.Add(contentType);
             return contentType;
@@ -504,7 +542,7 @@ namespace Microsoft.SharePoint
 
         public IEnumerator<SPContentType> GetEnumerator()
         {
-            return _contentTypes.GetEnumerator();
+            return (_readOnly ? _contentTypes.Select(c => c.AsReadOnly()) : _contentTypes).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()

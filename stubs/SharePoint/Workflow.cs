@@ -96,10 +96,10 @@ namespace Microsoft.SharePoint.Workflow
 
         public SPContentType ParentContentType { get; internal set; }
 
-        /// <summary>A property of the association, else its template's metadata value.</summary>
+        /// <summary>A property of the association itself, or null.</summary>
         public object this[string property]
         {
-            get { return _properties.ContainsKey(property) ? _properties[property] : BaseTemplate[property]; }
+            get { return _properties[property]; }
             set { _properties[property] = value; }
         }
 
