@@ -88,6 +88,20 @@ namespace VALNOLIA.SharePoint.Workflow.Tests
             buttons.TopButtons = true;
             Assert.False(buttons.ShowSectionLine);
             Assert.Equal(40, buttons.BottomSpacing);
+
+            ButtonSection recreated = new ButtonSection { Page = new Page(), ShowStandardCancelButton = false, ButtonTemplate = new DefaultTemplate() };
+            ((ICompositeControlDesignerAccessor)recreated).RecreateChildControls();
+            string rendered = Render(recreated);
+            ((ICompositeControlDesignerAccessor)recreated).RecreateChildControls();
+            Assert.Contains("default", rendered);
+            Assert.Equal(rendered, Render(recreated));
+        }
+
+        private static string Render(Control control)
+        {
+            System.IO.StringWriter text = new System.IO.StringWriter();
+            control.RenderControl(new HtmlTextWriter(text));
+            return text.ToString();
         }
 
         private static System.Collections.Generic.KeyValuePair<string, string> Field(string name, string value)

@@ -250,15 +250,16 @@ namespace VALNOLIA.SharePoint.Workflow.Controls
             insideCell.Wrap = false;
             
             // The template is instantiated only once per _repeatedControls. Setting ButtonTemplate
-            // resets the field to null, which allows a fresh instantiation.
+            // resets the field to null, which allows a fresh instantiation; otherwise the same
+            // buttons are placed in the new cell.
             if (_repeatedControls == null)
             {
                 _repeatedControls = new RepeatedControls();
                 _repeatedControls.SeparatorHtml = @"<span id=""idSpace"" class=""ms-SpaceBetButtons""></span>";
-                insideCell.Controls.Add(_repeatedControls);
                 if (_buttonTemplate != null)
                     _buttonTemplate.InstantiateIn(_repeatedControls);
             }
+            insideCell.Controls.Add(_repeatedControls);
             // The Cancel button always comes after the template buttons, with no separator between
             // them.
             insideCell.Controls.Add(CreateDefaultCancelButton());
