@@ -159,9 +159,10 @@ namespace VALNOLIA.SharePoint.Workflow.Controls.Design {
         }
 
         private void ResetButtonTemplate() {
-            // Unlike conversion, resetting does not clear ViewControlCreated, so the preview may
-            // keep showing the old template until it is rebuilt.
+            // As after conversion, clearing ViewControlCreated rebuilds the preview without the old
+            // template.
             DesignerRegionHelper.ResetTemplate("ButtonTemplate", Section);
+            ViewControlCreated = false;
         }
     }
 }

@@ -39,10 +39,12 @@ namespace VALNOLIA.SharePoint.Workflow.Controls.Design
             // untouched and opens no undo unit.
             ITemplate template = ControlParser.ParseTemplate(host, content);
 
-            // The transaction groups the property change into one undoable designer action.
-            using (host.CreateTransaction())
+            // The transaction groups the property change into one undoable designer action, and
+            // is committed so that the change is kept.
+            using (DesignerTransaction transaction = host.CreateTransaction())
             {
                 templateProperty.SetValue(templateDef.TemplatedObject, template);
+                transaction.Commit();
             }
         }
 

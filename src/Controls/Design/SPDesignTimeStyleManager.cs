@@ -131,7 +131,7 @@ namespace VALNOLIA.SharePoint.Workflow.Controls.Design
                                             control.Style[HtmlTextWriterStyle.FontFamily] = "verdana";
                                             // This value is relative to the parent font size, so
                                             // the result depends on the enclosing element's size.
-                                            control.Style[HtmlTextWriterStyle.FontSize] = "7em";
+                                            control.Style[HtmlTextWriterStyle.FontSize] = ".7em";
                                             control.Style[HtmlTextWriterStyle.TextAlign] = "left";
                                             control.Style[HtmlTextWriterStyle.Color] = "#4c4c4c";
                                         }
