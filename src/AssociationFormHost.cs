@@ -53,10 +53,10 @@ namespace VALNOLIA.SharePoint.Workflow {
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         protected void PlaceHolder_CreatingControl(object sender, EventArgs e) {
-            WorkflowControlPlaceHolder typedSender = sender as WorkflowControlPlaceHolder;
+            WorkflowControlPlaceHolder placeHolder = sender as WorkflowControlPlaceHolder;
             // The placeholder variant is "New" or "Existing", chosen by whether GuidAssoc is
             // present.
-            typedSender.PlaceHolderType = this.IsNewAssociation ? "New" : "Existing";
+            placeHolder.PlaceHolderType = this.IsNewAssociation ? "New" : "Existing";
         }
 
         /// <summary>
@@ -75,10 +75,10 @@ namespace VALNOLIA.SharePoint.Workflow {
                     if (commandEventArgs.CommandName == "Cancel") {
                         CancelAssociation();
                     } else if (commandEventArgs.CommandName == "Commit") {
-                        WorkflowDataControl<ConfigurationData, ConfigurationMetaData> wdctl = this.FormPlaceHolder.GetWorkflowControl();
+                        WorkflowDataControl<ConfigurationData, ConfigurationMetaData> workflowControl = this.FormPlaceHolder.GetWorkflowControl();
                         // SaveData builds the configuration from the command argument.
                         // CommitAssociation writes it and redirects.
-                        CommitAssociation(wdctl.SaveData(commandEventArgs.CommandArgument));
+                        CommitAssociation(workflowControl.SaveData(commandEventArgs.CommandArgument));
                     }
                     // A handled command returns true, so it stops bubbling. If validation failed,
                     // control falls through to the base class.

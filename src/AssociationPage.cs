@@ -124,19 +124,19 @@ namespace VALNOLIA.SharePoint.Workflow
                 // ListContentType, List alone gives List, and ctype alone gives ContentType. With
                 // neither present, it throws.
                 var listGuid = this.ListID;
-                var tempString = this.ContentTypeID;
+                var contentTypeId = this.ContentTypeID;
 
                 var associationType = AssociationType.List;
 
-                if (!String.IsNullOrEmpty(tempString) && listGuid.HasValue)
+                if (!String.IsNullOrEmpty(contentTypeId) && listGuid.HasValue)
                 {
                     associationType = AssociationType.ListContentType;
                 }
-                else if (String.IsNullOrEmpty(tempString) && listGuid.HasValue)
+                else if (String.IsNullOrEmpty(contentTypeId) && listGuid.HasValue)
                 {
                     associationType = AssociationType.List;
                 }
-                else if (!String.IsNullOrEmpty(tempString) && !listGuid.HasValue)
+                else if (!String.IsNullOrEmpty(contentTypeId) && !listGuid.HasValue)
                 {
                     associationType = AssociationType.ContentType;
                 }
@@ -396,7 +396,7 @@ namespace VALNOLIA.SharePoint.Workflow
         }
 
         /// <summary>
-        /// Gets the workflow assocation (read only).
+        /// Gets the workflow association (read only).
         /// </summary>
         /// <value>The workflow association.</value>
         internal override SPWorkflowAssociation GetWorkflowAssociation()
@@ -528,7 +528,7 @@ namespace VALNOLIA.SharePoint.Workflow
                 else
                 {
                     SPWorkflowAssociation association = this.WorkflowAssociationInternal;
-                    UpdateAssocation(association, data.NativeData, taskList, historyList);
+                    UpdateAssociation(association, data.NativeData, taskList, historyList);
                 }
 
                 // UseSource prefers a Source query parameter. RelativeToLayoutsPage resolves
@@ -662,24 +662,24 @@ namespace VALNOLIA.SharePoint.Workflow
         }
 
         /// <summary>
-        /// Updates the existing assocation.
+        /// Updates the existing association.
         /// </summary>
-        /// <param name="assocation">The assocation.</param>
+        /// <param name="association">The association.</param>
         /// <param name="data">The data.</param>
-        private void UpdateAssocation(SPWorkflowAssociation assocation, string data, SPList taskList, SPList historyList)
+        private void UpdateAssociation(SPWorkflowAssociation association, string data, SPList taskList, SPList historyList)
         {
             // Properties are applied first; the owner's UpdateWorkflowAssociation call is what
             // persists them.
-            UpdateAssociationProperties(assocation, data, taskList, historyList);
+            UpdateAssociationProperties(association, data, taskList, historyList);
 
             switch (this.WorkflowAssociationType)
             {
                 case AssociationType.List:
-                    List.UpdateWorkflowAssociation(assocation);
+                    List.UpdateWorkflowAssociation(association);
                     break;
 
                 case AssociationType.ContentType:
-                    this.SiteContentType.UpdateWorkflowAssociation(assocation);
+                    this.SiteContentType.UpdateWorkflowAssociation(association);
 
                     if (this.CascadeContentTypeToList)
                     {
@@ -687,7 +687,7 @@ namespace VALNOLIA.SharePoint.Workflow
                     }
                     break;
                 case AssociationType.ListContentType:
-                    this.ListContentType.UpdateWorkflowAssociation(assocation);
+                    this.ListContentType.UpdateWorkflowAssociation(association);
                     break;
             }
         }

@@ -30,13 +30,13 @@ namespace VALNOLIA.SharePoint.Workflow {
                 // The content type comes from a template property keyed by task type. For example,
                 // TaskType 2 reads "BulkTask_2ContentTypeId". A missing or empty value falls back
                 // to the built-in workflow task type.
-                var contentTypeId = String.Format("BulkTask_{0}ContentTypeId", this.TaskType);
-                var tempString = this.WorkflowTemplateInternal[contentTypeId] as String;
-                if (String.IsNullOrEmpty(tempString)) {
-                    tempString = ContentTypeID.WorkflowTask;
+                var propertyName = String.Format("BulkTask_{0}ContentTypeId", this.TaskType);
+                var contentTypeId = this.WorkflowTemplateInternal[propertyName] as String;
+                if (String.IsNullOrEmpty(contentTypeId)) {
+                    contentTypeId = ContentTypeID.WorkflowTask;
                 }
 
-                return this.Web.AvailableContentTypes[new SPContentTypeId(tempString)];
+                return this.Web.AvailableContentTypes[new SPContentTypeId(contentTypeId)];
             }
         }
 
@@ -74,9 +74,9 @@ namespace VALNOLIA.SharePoint.Workflow {
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         protected void PlaceHolder_CreatingControl(object sender, EventArgs e) {
-            WorkflowControlPlaceHolder typedSender = sender as WorkflowControlPlaceHolder;
+            WorkflowControlPlaceHolder placeHolder = sender as WorkflowControlPlaceHolder;
             // The placeholder is keyed by the TaskType digits, formatted invariantly.
-            typedSender.PlaceHolderType = this.TaskType.ToString(CultureInfo.InvariantCulture);
+            placeHolder.PlaceHolderType = this.TaskType.ToString(CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -85,13 +85,13 @@ namespace VALNOLIA.SharePoint.Workflow {
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         protected void BulkTaskControlPlaceHolder_CreatedControl(object sender, EventArgs e) {
-            BulkTaskControlPlaceHolder typedSender = (BulkTaskControlPlaceHolder)sender;
-            BulkTaskControl typedControl = typedSender.Control as BulkTaskControl;
+            BulkTaskControlPlaceHolder placeHolder = (BulkTaskControlPlaceHolder)sender;
+            BulkTaskControl bulkTaskControl = placeHolder.Control as BulkTaskControl;
 
-            if (typedControl != null) {
+            if (bulkTaskControl != null) {
                 // Only a BulkTaskControl gets the resolved content type; other controls are left
                 // as they are.
-                typedControl.TaskContentType = this.TaskContentType;
+                bulkTaskControl.TaskContentType = this.TaskContentType;
             }
         }
 
@@ -110,10 +110,10 @@ namespace VALNOLIA.SharePoint.Workflow {
                     if (commandEventArgs.CommandName == "Cancel") {
                         CancelTaskItems();
                     } else if (commandEventArgs.CommandName == "Commit") {
-                        WorkflowDataControl<TaskItemCollection, BulkTaskMetaData> wdctl = this.FormPlaceHolder.GetWorkflowControl();
+                        WorkflowDataControl<TaskItemCollection, BulkTaskMetaData> workflowControl = this.FormPlaceHolder.GetWorkflowControl();
                         // SaveData builds the edited collection from the command argument.
                         // CommitTaskItems writes it and redirects.
-                        CommitTaskItems(wdctl.SaveData(commandEventArgs.CommandArgument));
+                        CommitTaskItems(workflowControl.SaveData(commandEventArgs.CommandArgument));
                     }
                 }
             }

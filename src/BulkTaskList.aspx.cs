@@ -38,12 +38,12 @@ namespace VALNOLIA.SharePoint.Workflow {
         }
 
         protected string FormatUrl(Guid assocId, int taskType) {
-            string ret = null;
-            // Trusted with UseSource lets a Source query value override the redirect target; ret
+            string url = null;
+            // Trusted with UseSource lets a Source query value override the redirect target; url
             // stays null if no URL can be determined.
             SPUtility.DetermineRedirectUrl("WSS3Workflow/BulkTaskFormHost.aspx", SPRedirectFlags.UseSource | SPRedirectFlags.Trusted,
-                Context, string.Format(System.Globalization.CultureInfo.InvariantCulture, "List={0}&AssocID={1}&TaskType={2}", SPContext.Current.List.ID,assocId,taskType),out ret);
-            return ret;
+                Context, string.Format(System.Globalization.CultureInfo.InvariantCulture, "List={0}&AssocID={1}&TaskType={2}", SPContext.Current.List.ID,assocId,taskType),out url);
+            return url;
         }
 
         protected void Associations_ItemDataBound(object sender, RepeaterItemEventArgs e) {
@@ -61,11 +61,11 @@ namespace VALNOLIA.SharePoint.Workflow {
                     string name = WorkflowConfiguration.LookupMetadata(assoc.BaseTemplate,PageType.Task,taskType.ToString(),"Name","Text",false);
                     taskDefinitions.Add( new BulkTaskDefinition(name, taskType, assoc.Id) );
                 }
-                // The item template must contain a Repeater with ID Tasks; otherwise reps is null
+                // The item template must contain a Repeater with ID Tasks; otherwise tasks is null
                 // and binding throws.
-                Repeater reps = e.Item.FindControl("Tasks") as Repeater;
-                reps.DataSource = taskDefinitions;
-                reps.DataBind();
+                Repeater tasks = e.Item.FindControl("Tasks") as Repeater;
+                tasks.DataSource = taskDefinitions;
+                tasks.DataBind();
             }
         }
     }

@@ -23,7 +23,7 @@ namespace VALNOLIA.SharePoint.Workflow {
         /// Holds the query result after the first read of TaskListItemsInternal, so one request
         /// runs the query only once.
         /// </summary>
-        private Microsoft.SharePoint.SPListItemCollection _taskListItems;
+        private SPListItemCollection _taskListItems;
 
         /// <summary>
         /// Gets the task content type.
@@ -151,12 +151,12 @@ namespace VALNOLIA.SharePoint.Workflow {
         /// </summary>
         /// <returns></returns>
         protected TaskItemCollection GetTaskItems() {
-            Guid workflowAssocationID = this.WorkflowAssociationID;
+            Guid workflowAssociationID = this.WorkflowAssociationID;
             TaskItemCollection taskItems = new TaskItemCollection(TaskContentType);
-            var taskContentType = new SPContentTypeId(ContentTypeID.WorkflowTask);
+            var workflowTask = new SPContentTypeId(ContentTypeID.WorkflowTask);
             // Extended properties are allowed only when the task content type is the workflow task
             // type or derives from it.
-            bool allowExtendedProperties = (this.TaskContentType.Id == taskContentType || TaskContentType.Id.IsChildOf(taskContentType));
+            bool allowExtendedProperties = (this.TaskContentType.Id == workflowTask || TaskContentType.Id.IsChildOf(workflowTask));
 
             // The query cannot match on association. So each task's workflow instance is loaded,
             // and only tasks whose workflow belongs to AssocID are kept.
@@ -166,7 +166,7 @@ namespace VALNOLIA.SharePoint.Workflow {
                 Guid workflowID = new Guid(item[SPBuiltInFieldId.WorkflowInstanceID] as string);
                 SPWorkflow workflow = new SPWorkflow(this.Web, workflowID);
 
-                if (workflow.AssociationId == workflowAssocationID) {
+                if (workflow.AssociationId == workflowAssociationID) {
                     var taskItem = taskItems.NewTaskItem(item.ID, workflow.ParentItem.DisplayName, item, SPWorkflowTask.GetExtendedPropertiesAsHashtable(item));
                     taskItem.AllowExtendedProperties = allowExtendedProperties;
                 }
@@ -188,21 +188,21 @@ namespace VALNOLIA.SharePoint.Workflow {
                 operation.Begin();
 
                 foreach (TaskItem item in dataItems) {
-                    SPListItem li = this.TaskList.GetItemById(item.ListItemId);
+                    SPListItem listItem = this.TaskList.GetItemById(item.ListItemId);
 
                     // Only changed items are written. Field values are saved with Update first,
                     // and extended properties are altered after that.
                     if (item.ContentTypePropertiesChanged) {
                         foreach (KeyValuePair<Guid, Object> kvp in item.ContentTypeFieldValues) {
-                            li[kvp.Key] = kvp.Value;
+                            listItem[kvp.Key] = kvp.Value;
                         }
-                        li.Update();
+                        listItem.Update();
                     }
 
                     if (item.ExtendedPropertiesChanged) {
                         // Passing true makes AlterTask wait for the workflow to process the change
                         // before the loop continues.
-                        SPWorkflowTask.AlterTask(li, item.ExtendedProperties, true);
+                        SPWorkflowTask.AlterTask(listItem, item.ExtendedProperties, true);
                     }
                     item.ResetStatus();
                 }

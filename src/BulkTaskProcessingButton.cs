@@ -44,20 +44,20 @@ namespace VALNOLIA.SharePoint.Workflow
             SPList list = SPContext.Current.List;
 
             // Used as a set of distinct associations; the values are never used.
-            Dictionary<SPWorkflowAssociation, string[]> calls = new Dictionary<SPWorkflowAssociation, string[]>();
+            Dictionary<SPWorkflowAssociation, string[]> bulkAssociations = new Dictionary<SPWorkflowAssociation, string[]>();
 
             // Content type associations are scanned first and then list associations. ContainsKey
             // skips an association seen through both.
-            foreach (SPContentType ct in list.ContentTypes)
-                foreach (SPWorkflowAssociation wassoc in ct.WorkflowAssociations)
-                    if (!calls.ContainsKey(wassoc) && wassoc.BaseTemplate["Task_BulkIds"] != null)
-                        calls.Add(wassoc, null);
-            foreach (SPWorkflowAssociation wassoc in list.WorkflowAssociations)
-                if (!calls.ContainsKey(wassoc) && wassoc.BaseTemplate["Task_BulkIds"] != null)
-                    calls.Add(wassoc, null);
+            foreach (SPContentType contentType in list.ContentTypes)
+                foreach (SPWorkflowAssociation association in contentType.WorkflowAssociations)
+                    if (!bulkAssociations.ContainsKey(association) && association.BaseTemplate["Task_BulkIds"] != null)
+                        bulkAssociations.Add(association, null);
+            foreach (SPWorkflowAssociation association in list.WorkflowAssociations)
+                if (!bulkAssociations.ContainsKey(association) && association.BaseTemplate["Task_BulkIds"] != null)
+                    bulkAssociations.Add(association, null);
 
             // The item is hidden unless some template declares Task_BulkIds.
-            this.Visible = calls.Count != 0;
+            this.Visible = bulkAssociations.Count != 0;
 
             if (this.Visible) {
                 this.MenuGroupId = 500;

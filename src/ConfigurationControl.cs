@@ -58,9 +58,9 @@ namespace VALNOLIA.SharePoint.Workflow {
             // Only instantiation pages switch modes; association and other pages load with the
             // same mode they save with.
             if (PageType == PageType.Instantiation) {
-                SerializationMode? otherSerMode = WorkflowConfiguration.GetSerializationMode(WorkflowPage.WorkflowTemplate, PageType.Association);
-                if (otherSerMode.HasValue) {
-                    serMode = otherSerMode.Value;
+                SerializationMode? associationSerMode = WorkflowConfiguration.GetSerializationMode(WorkflowPage.WorkflowTemplate, PageType.Association);
+                if (associationSerMode.HasValue) {
+                    serMode = associationSerMode.Value;
                 }
             }
 

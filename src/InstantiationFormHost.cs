@@ -42,20 +42,20 @@ namespace VALNOLIA.SharePoint.Workflow
 
         protected override bool OnBubbleEvent(object source, EventArgs args)
         {
-            var requestEventArgs = args as CommandEventArgs;
-            if (requestEventArgs != null)
+            var commandEventArgs = args as CommandEventArgs;
+            if (commandEventArgs != null)
             {
                 // Commands are acted on when no validation ran or when validation passed.
                 if (!_hasValidated || IsValid)
                 {
-                    if (requestEventArgs.CommandName == "Cancel")
+                    if (commandEventArgs.CommandName == "Cancel")
                         CancelInstantiation();
-                    else if (requestEventArgs.CommandName == "Commit")
+                    else if (commandEventArgs.CommandName == "Commit")
                     {
                         var workflowControl = FormPlaceHolder.GetWorkflowControl();
                         // The command argument is passed to the hosted control's SaveData, and the
                         // result becomes the workflow's start data.
-                        CommitInstantiation(workflowControl.SaveData(requestEventArgs.CommandArgument));
+                        CommitInstantiation(workflowControl.SaveData(commandEventArgs.CommandArgument));
                     }
                 }
             }

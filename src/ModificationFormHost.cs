@@ -52,10 +52,10 @@ namespace VALNOLIA.SharePoint.Workflow {
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         protected void PlaceHolder_CreatingControl(object sender, EventArgs e) {
-            WorkflowControlPlaceHolder typedSender = sender as WorkflowControlPlaceHolder;
+            WorkflowControlPlaceHolder placeHolder = sender as WorkflowControlPlaceHolder;
             // The placeholder is keyed by the modification ID in the default GUID format,
             // lowercased.
-            typedSender.PlaceHolderType = this.WorkflowModification.Id.ToString().ToLower();
+            placeHolder.PlaceHolderType = this.WorkflowModification.Id.ToString().ToLower();
         }
 
         /// <summary>
@@ -73,10 +73,10 @@ namespace VALNOLIA.SharePoint.Workflow {
                     if (commandEventArgs.CommandName == "Cancel") {
                         CancelModification();
                     } else if (commandEventArgs.CommandName == "Commit") {
-                        WorkflowDataControl<ModificationData, ModificationMetaData> wdctl = this.FormPlaceHolder.GetWorkflowControl();
+                        WorkflowDataControl<ModificationData, ModificationMetaData> workflowControl = this.FormPlaceHolder.GetWorkflowControl();
                         // SaveData builds the modification data from the command argument.
                         // CommitModification applies it.
-                        CommitModification(wdctl.SaveData(commandEventArgs.CommandArgument));
+                        CommitModification(workflowControl.SaveData(commandEventArgs.CommandArgument));
                     }
                 }
             }

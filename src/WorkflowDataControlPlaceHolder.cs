@@ -19,11 +19,11 @@ namespace VALNOLIA.SharePoint.Workflow
             // Do base class initialization
             base.OnInit(e);
 
-            IWorkflowDataPage<TData> iDataPage = this.Page as IWorkflowDataPage<TData>;
+            IWorkflowDataPage<TData> dataPage = this.Page as IWorkflowDataPage<TData>;
 
             // Make sure that the parent page implements the specified 
             // interface
-            if (iDataPage == null)
+            if (dataPage == null)
             {
                 throw new WorkflowException(string.Format(CultureInfo.CurrentCulture, "This placeholder control must be placed on a page implementing IWorkflowDataPage<{0}>.", typeof(TData).AssemblyQualifiedName));
             }
@@ -37,7 +37,7 @@ namespace VALNOLIA.SharePoint.Workflow
             }
 
             // Get the serialization mode for the workflow page, if any
-            string serializationMode = WorkflowConfiguration.LookupMetadata(iDataPage.WorkflowTemplate, iDataPage.WorkflowMetaData.PageType, this.PlaceHolderType, this.Location, "SerializationMode", false);
+            string serializationMode = WorkflowConfiguration.LookupMetadata(dataPage.WorkflowTemplate, dataPage.WorkflowMetaData.PageType, this.PlaceHolderType, this.Location, "SerializationMode", false);
 
             // Search for an association override if the base association returned
             // no association
@@ -45,7 +45,7 @@ namespace VALNOLIA.SharePoint.Workflow
             {
                 // The first lookup passes true and the second false; the false lookup is consulted
                 // only when the first returns null or empty.
-                serializationMode = WorkflowConfiguration.LookupMetadata(iDataPage.WorkflowTemplate, iDataPage.WorkflowMetaData.PageType, null, this.Location, "SerializationMode", false);
+                serializationMode = WorkflowConfiguration.LookupMetadata(dataPage.WorkflowTemplate, dataPage.WorkflowMetaData.PageType, null, this.Location, "SerializationMode", false);
             }
 
             // Did we find anything?

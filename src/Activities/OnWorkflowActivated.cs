@@ -94,14 +94,14 @@ namespace VALNOLIA.SharePoint.Workflow.Activities
 
 			if (ParameterBindings != null && ParameterBindings.Contains(name))
 			{
-				WorkflowParameterBinding b = ParameterBindings[name];
-				if (b.IsBindingSet(WorkflowParameterBinding.ValueProperty))
+				WorkflowParameterBinding binding = ParameterBindings[name];
+				if (binding.IsBindingSet(WorkflowParameterBinding.ValueProperty))
 				{
-					value = b.GetBinding(WorkflowParameterBinding.ValueProperty);
+					value = binding.GetBinding(WorkflowParameterBinding.ValueProperty);
 				}
 				else
 				{
-					value = b.GetValue(WorkflowParameterBinding.ValueProperty);
+					value = binding.GetValue(WorkflowParameterBinding.ValueProperty);
 				}
 			}
 

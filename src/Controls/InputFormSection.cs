@@ -207,15 +207,15 @@ namespace VALNOLIA.SharePoint.Workflow.Controls
 
         private Control CreateTitleTable()
         {
-            Table t = new Table();
-            t.Rows.Add(CreateTitleRow());
-            t.Rows.Add(CreateDescriptionRow());
+            Table table = new Table();
+            table.Rows.Add(CreateTitleRow());
+            table.Rows.Add(CreateDescriptionRow());
             _titleTablePaddingRow = CreateSpacerRow(150, 19);
-            t.Rows.Add(_titleTablePaddingRow);
-            t.CellPadding = 1;
-            t.CellSpacing = 0;
-            t.Width = Unit.Percentage(100);
-            return t;
+            table.Rows.Add(_titleTablePaddingRow);
+            table.CellPadding = 1;
+            table.CellSpacing = 0;
+            table.Width = Unit.Percentage(100);
+            return table;
         }
 
         private static TableRow CreateSpacerRow(int width, int height)
@@ -275,9 +275,9 @@ namespace VALNOLIA.SharePoint.Workflow.Controls
 
         private Control CreateContentTable()
         {
-            Table t = new Table();
-            t.Rows.Add(CreateTopContentTableRow());
-            t.Rows.Add(CreateBottomContentTableRow());
+            Table table = new Table();
+            table.Rows.Add(CreateTopContentTableRow());
+            table.Rows.Add(CreateBottomContentTableRow());
 
             _contentTablePaddingRow = new TableRow();
             _contentTablePaddingRow.Cells.Add(new TableCell());
@@ -286,15 +286,15 @@ namespace VALNOLIA.SharePoint.Workflow.Controls
             // Only the middle of the three cells carries the 150x13 spacer, keeping the content
             // column's minimum width.
             _contentTablePaddingRow.Cells[1].Controls.Add(new Spacer(150, 13));
-            t.Rows.Add(_contentTablePaddingRow);
+            table.Rows.Add(_contentTablePaddingRow);
 
-            t.CellSpacing = 0;
-            t.CellPadding = 0;
-            t.Width = Unit.Percentage(100);
+            table.CellSpacing = 0;
+            table.CellPadding = 0;
+            table.Width = Unit.Percentage(100);
             // The padding rows and cell must exist before this runs; it reads all three fields.
             ApplyPaddingProperties();
 
-            return t;
+            return table;
         }
 
         private TableRow CreateTopContentTableRow()
@@ -408,17 +408,17 @@ namespace VALNOLIA.SharePoint.Workflow.Controls
 
                 public override void Add(Control child)
                 {
-                    ValidateCell(child);
+                    ValidateChild(child);
                     base.Add(child);
                 }
 
                 public override void AddAt(int index, Control child)
                 {
-                    ValidateCell(child);
+                    ValidateChild(child);
                     base.AddAt(index, child);
                 }
 
-                private static void ValidateCell(Control child)
+                private static void ValidateChild(Control child)
                 {
                     InputFormControl inputControl = child as InputFormControl;
                     if (inputControl == null)

@@ -118,12 +118,12 @@ namespace VALNOLIA.SharePoint.Workflow.Controls.Design {
             IDictionary state = ((IControlDesignerAccessor)control).GetDesignModeState();
 
             if (control.ButtonTemplate != null) {
-                ButtonSection.RepeatedControls notificationScope = (ButtonSection.RepeatedControls)state["ButtonTemplateContainer"];
+                ButtonSection.RepeatedControls buttonContainer = (ButtonSection.RepeatedControls)state["ButtonTemplateContainer"];
                 // The repeated template instances are cleared and the container is tagged as
                 // designer region 0, so the editor shows one editable area in their place.
-                notificationScope.Controls.Clear();
-                notificationScope.Attributes.Add(DesignerRegion.DesignerRegionAttributeName, "0");
-                notificationScope.SeparatorHtml = "<span style=\"width:6px;\"></span>";
+                buttonContainer.Controls.Clear();
+                buttonContainer.Attributes.Add(DesignerRegion.DesignerRegionAttributeName, "0");
+                buttonContainer.SeparatorHtml = "<span style=\"width:6px;\"></span>";
             }
 
             // Runtime text for the default cancel button may come from resources unavailable in

@@ -203,10 +203,10 @@ namespace VALNOLIA.SharePoint.Workflow.Controls.Design
         /// </summary>
         private DesignerRegion CreateTemplateRegion(string regionName)
         {
-            TemplateDefinition t = new TemplateDefinition(this, regionName, Section, regionName);
+            TemplateDefinition templateDefinition = new TemplateDefinition(this, regionName, Section, regionName);
             // The template is edited as a single instance, since the section renders each template
             // once.
-            var region = new TemplatedEditableDesignerRegion(t)
+            var region = new TemplatedEditableDesignerRegion(templateDefinition)
             {
                 IsSingleInstanceTemplate = true,
             };
