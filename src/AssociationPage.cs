@@ -451,8 +451,7 @@ namespace VALNOLIA.SharePoint.Workflow
         {
             // The value is never read back. It only has to be non-null so LoadControlState runs on
             // the next postback.
-            const Boolean pageHasValidated = false;
-            return pageHasValidated;
+            return false;
         }
 
         /// <summary>
@@ -478,11 +477,9 @@ namespace VALNOLIA.SharePoint.Workflow
 				"WorkflowDefinition"
 			};
 
-            string fieldName;
             foreach (string field in fields)
             {
-                fieldName = field;
-                Page.ClientScript.RegisterHiddenField(fieldName, QueryStringParser.GetParameterAllowNull<string>(fieldName));
+                Page.ClientScript.RegisterHiddenField(field, QueryStringParser.GetParameterAllowNull<string>(field));
             }
 
             base.OnPreRender(e);
@@ -527,8 +524,7 @@ namespace VALNOLIA.SharePoint.Workflow
                 }
                 else
                 {
-                    SPWorkflowAssociation association = this.WorkflowAssociationInternal;
-                    UpdateAssociation(association, data.NativeData, taskList, historyList);
+                    UpdateAssociation(this.WorkflowAssociationInternal, data.NativeData, taskList, historyList);
                 }
 
                 // UseSource prefers a Source query parameter. RelativeToLayoutsPage resolves
@@ -560,8 +556,7 @@ namespace VALNOLIA.SharePoint.Workflow
 
             if (!this.IsNewAssociation)
             {
-                var association = this.WorkflowAssociationInternal;
-                data = association.AssociationData;
+                data = this.WorkflowAssociationInternal.AssociationData;
             }
 
             // A new association passes null data to CreateUsingStringData.

@@ -33,12 +33,10 @@ namespace VALNOLIA.SharePoint.Workflow {
 
             // GetData may hold empty native data, in which case GetTypedData returns null rather
             // than throwing.
-            ConfigurationData nativeData = GetData();
-
             // Loading may use a different mode from saving: on an instantiation page the data was
             // written by the association form, so the association page's configured mode is used
             // to read it.
-            return nativeData.GetTypedData<TData>(GetSerializationModeForLoad());
+            return GetData().GetTypedData<TData>(GetSerializationModeForLoad());
         }
 
         /// <summary>

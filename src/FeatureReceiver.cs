@@ -47,8 +47,7 @@ namespace VALNOLIA.SharePoint.Workflow
             SPWebApplication app = site.WebApplication;
             // Activation and deactivation build modifications with the same name and owner, by
             // which deactivation finds the entries that activation stored.
-            SPWebConfigModification modification = CreateModification(properties);
-            handler(app.WebConfigModifications, modification);
+            handler(app.WebConfigModifications, CreateModification(properties));
             // The modification list is persisted on the web application before it is applied to
             // the web servers' configuration files.
             app.Update();

@@ -23,8 +23,7 @@ namespace VALNOLIA.SharePoint.Workflow
         {
             // Deserialized with the control's SerializationMode. SaveDataAs must use the same mode
             // for the data to round-trip.
-            ModificationData data = this.GetData();
-            return data.GetTypedData<TData>(this.SerializationMode);
+            return this.GetData().GetTypedData<TData>(this.SerializationMode);
         }
 
         /// <summary>

@@ -66,11 +66,10 @@ namespace VALNOLIA.SharePoint.Workflow
                     CancelTask();
                 else if (commandArgs.CommandName == "Commit")
                 {
-                    WorkflowDataControl<TaskData, TaskMetaData> formControl = FormPlaceHolder.GetWorkflowControl();
+                    WorkflowDataControl<TaskData, TaskMetaData> workflowControl = FormPlaceHolder.GetWorkflowControl();
                     // The command argument is passed to the form control, which turns its inputs
                     // into the task data that gets committed.
-                    TaskData commitData = formControl.SaveData(commandArgs.CommandArgument);
-                    CommitTask(commitData);
+                    CommitTask(workflowControl.SaveData(commandArgs.CommandArgument));
                 }
             }
 

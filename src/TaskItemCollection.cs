@@ -79,7 +79,7 @@ namespace VALNOLIA.SharePoint.Workflow
         IEnumerator IEnumerable.GetEnumerator()
         {
             // Goes through the generic enumerator so both forms walk the same list.
-            return ((IEnumerable<TaskItem>)this).GetEnumerator();
+            return GetEnumerator();
         }
 
         #endregion

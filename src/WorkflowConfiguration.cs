@@ -60,8 +60,7 @@ namespace VALNOLIA.SharePoint.Workflow
             key.Append(location);
             key.Append(dataType);
             // A missing property yields null, which LookupMetadata treats as not found.
-            string result = (string)template[key.ToString()];
-            return result;
+            return (string)template[key.ToString()];
         }
     }
 }

@@ -37,8 +37,7 @@ namespace VALNOLIA.SharePoint.Workflow {
             get {
                 // ViewState holds a boxed bool or nothing; casting to bool? keeps an unset value
                 // from throwing, so an unassigned property reads as false.
-                bool? required = (bool?)ViewState["RequiredContent"];
-                return required.HasValue ? required.GetValueOrDefault() : false;
+                return (bool?)ViewState["RequiredContent"] ?? false;
             }
             set {
                 ViewState["RequiredContent"] = value;
@@ -55,8 +54,7 @@ namespace VALNOLIA.SharePoint.Workflow {
             get {
                 // Unset ViewState falls back to Control | Text, matching the DefaultValue
                 // attribute so the designer does not persist the default.
-                WorkflowControlPlaceHolderType? allowed = (WorkflowControlPlaceHolderType?)ViewState["AllowedContent"];
-                return allowed.HasValue ? allowed.GetValueOrDefault() : WorkflowControlPlaceHolderType.Control | WorkflowControlPlaceHolderType.Text;
+                return (WorkflowControlPlaceHolderType?)ViewState["AllowedContent"] ?? WorkflowControlPlaceHolderType.Control | WorkflowControlPlaceHolderType.Text;
             }
             set {
                 ViewState["AllowedContent"] = value;

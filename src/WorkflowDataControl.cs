@@ -42,8 +42,7 @@ namespace VALNOLIA.SharePoint.Workflow
             {
                 // The value is boxed in view state, so "as SerializationMode?" yields null when
                 // nothing was stored and the enum default is returned instead.
-                SerializationMode? mode = this.ViewState["SerializationMode"] as SerializationMode?;
-                return mode.HasValue ? mode.Value : default(SerializationMode);
+                return (this.ViewState["SerializationMode"] as SerializationMode?) ?? default(SerializationMode);
             }
             set
             {

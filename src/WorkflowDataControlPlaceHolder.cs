@@ -61,10 +61,9 @@ namespace VALNOLIA.SharePoint.Workflow
                 // Safe to parse without guarding because IsDefined above has accepted the exact
                 // string; IsDefined is case-sensitive, so differently cased names are rejected
                 // rather than parsed.
-                SerializationMode serMode = (SerializationMode) Enum.Parse(typeof(SerializationMode), serializationMode);
                 // Runs after base initialization, which is expected to have created the hosted
                 // control, so the mode is set before the control's own OnLoad reads it.
-                workflowControl.SerializationMode = serMode;
+                workflowControl.SerializationMode = (SerializationMode) Enum.Parse(typeof(SerializationMode), serializationMode);
             }
         }
 

@@ -137,7 +137,7 @@ namespace VALNOLIA.SharePoint.Workflow.Activities
         private object Deserialize(string data, SPWorkflowTemplate template, PageType pageType, Type dataType)
         {
             SerializationMode? serializationMode = WorkflowConfiguration.GetSerializationMode(template, pageType);
-            if (serializationMode == SerializationMode.Binary && serializationMode.HasValue)
+            if (serializationMode == SerializationMode.Binary)
                 return WorkflowDataSerializer.DeserializeFromBase64String(data);
 
             return WorkflowDataSerializer.DeserializeFromXmlString(data, dataType);

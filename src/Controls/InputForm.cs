@@ -93,8 +93,7 @@ namespace VALNOLIA.SharePoint.Workflow.Controls
 
         protected override void AddParsedSubObject(object obj)
         {
-            FormSection formSection = obj as FormSection;
-            if (formSection == null)
+            if (!(obj is FormSection))
             {
                 // Any parsed child that is not a FormSection throws.
                 throw new ArgumentException();
@@ -110,8 +109,7 @@ namespace VALNOLIA.SharePoint.Workflow.Controls
 
             public override void Add(Control child)
             {
-                FormSection formSection = child as FormSection;
-                if (formSection == null)
+                if (!(child is FormSection))
                 {
                     throw new ArgumentException();
                 }
@@ -120,8 +118,7 @@ namespace VALNOLIA.SharePoint.Workflow.Controls
 
             public override void AddAt(int index, Control child)
             {
-                FormSection formSection = child as FormSection;
-                if (formSection == null)
+                if (!(child is FormSection))
                 {
                     throw new ArgumentException();
                 }

@@ -100,8 +100,7 @@ namespace VALNOLIA.SharePoint.Workflow.Controls
             get
             {
                 // An unset entry reads as false, which matches DefaultValue(false).
-                bool? value = (bool?)ViewState["SmallIndent"];
-                return value.HasValue ? value.GetValueOrDefault() : false;
+                return (bool?)ViewState["SmallIndent"] ?? false;
             }
             set
             {

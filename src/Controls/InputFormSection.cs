@@ -420,8 +420,7 @@ namespace VALNOLIA.SharePoint.Workflow.Controls
 
                 private static void ValidateChild(Control child)
                 {
-                    InputFormControl inputControl = child as InputFormControl;
-                    if (inputControl == null)
+                    if (!(child is InputFormControl))
                         throw new ArgumentException();
                 }
             }

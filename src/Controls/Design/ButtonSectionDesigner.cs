@@ -91,8 +91,7 @@ namespace VALNOLIA.SharePoint.Workflow.Controls.Design {
         }
 
         public override void Initialize(IComponent component) {
-            ButtonSection checkedComponent = component as ButtonSection;
-            if (checkedComponent == null) {
+            if (!(component is ButtonSection)) {
                 throw new ArgumentException();
             }
             base.Initialize(component);

@@ -76,7 +76,7 @@ namespace VALNOLIA.SharePoint.Workflow.Controls.Design
         {
             // Only InputFormControl is accepted, because the Control and ViewControl properties
             // cast to it without checking.
-            if (component as InputFormControl == null)
+            if (!(component is InputFormControl))
                 throw new ArgumentException();
             
             base.Initialize(component);

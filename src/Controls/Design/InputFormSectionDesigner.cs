@@ -206,11 +206,10 @@ namespace VALNOLIA.SharePoint.Workflow.Controls.Design
             TemplateDefinition templateDefinition = new TemplateDefinition(this, regionName, Section, regionName);
             // The template is edited as a single instance, since the section renders each template
             // once.
-            var region = new TemplatedEditableDesignerRegion(templateDefinition)
+            return new TemplatedEditableDesignerRegion(templateDefinition)
             {
                 IsSingleInstanceTemplate = true,
             };
-            return region;
         }
 
         #region InputFormSectionActionList : DesignerActionList
