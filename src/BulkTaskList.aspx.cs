@@ -58,7 +58,7 @@ namespace VALNOLIA.SharePoint.Workflow {
                     int taskType = int.Parse(id.Trim());
                     // Each task type number is used as the placeholder type, looking up its
                     // display name under Name/Text on task pages.
-                    string name = WorkflowConfiguration.LookupMetadata(assoc.BaseTemplate,PageType.Task,taskType.ToString(),"Name","Text",false);
+                    string name = WorkflowConfiguration.LookupMetadata(assoc.BaseTemplate,PageType.Task,taskType.ToString(),"Name",WorkflowConfiguration.DataTypeText,false);
                     taskDefinitions.Add( new BulkTaskDefinition(name, taskType, assoc.Id) );
                 }
                 // The item template must contain a Repeater with ID Tasks; otherwise tasks is null

@@ -135,7 +135,7 @@ namespace VALNOLIA.SharePoint.Workflow {
             if ((AllowedContent & WorkflowControlPlaceHolderType.Control) == WorkflowControlPlaceHolderType.Control) {
                 // The final true argument is passed to the lookup for both Url and Text; Name
                 // lookups in the bulk task list pass false.
-                string url = WorkflowConfiguration.LookupMetadata(page.WorkflowTemplate, page.WorkflowMetaData.PageType, PlaceHolderType, Location, "Url", true);
+                string url = WorkflowConfiguration.LookupMetadata(page.WorkflowTemplate, page.WorkflowMetaData.PageType, PlaceHolderType, Location, WorkflowConfiguration.DataTypeUrl, true);
                 if (!string.IsNullOrEmpty(url)) {
                     _formControl = CreateFormControl(url);
                 }
@@ -143,7 +143,7 @@ namespace VALNOLIA.SharePoint.Workflow {
 
             if (_formControl == null) {
                 if ((AllowedContent & WorkflowControlPlaceHolderType.Text) == WorkflowControlPlaceHolderType.Text) {
-                    string text = WorkflowConfiguration.LookupMetadata(page.WorkflowTemplate, page.WorkflowMetaData.PageType, PlaceHolderType, Location, "Text", true);
+                    string text = WorkflowConfiguration.LookupMetadata(page.WorkflowTemplate, page.WorkflowMetaData.PageType, PlaceHolderType, Location, WorkflowConfiguration.DataTypeText, true);
                     if (!string.IsNullOrEmpty(text)) {
                         _formControl = CreateTextControl(text);
                     }

@@ -37,15 +37,15 @@ namespace VALNOLIA.SharePoint.Workflow
             }
 
             // Get the serialization mode for the workflow page, if any
-            string serializationMode = WorkflowConfiguration.LookupMetadata(dataPage.WorkflowTemplate, dataPage.WorkflowMetaData.PageType, this.PlaceHolderType, this.Location, "SerializationMode", false);
+            string serializationMode = WorkflowConfiguration.LookupMetadata(dataPage.WorkflowTemplate, dataPage.WorkflowMetaData.PageType, this.PlaceHolderType, this.Location, WorkflowConfiguration.DataTypeSerializationMode, false);
 
-            // Search for an association override if the base association returned
-            // no association
+            // Without an entry for this placeholder type, the entry without a placeholder type
+            // is used
             if (String.IsNullOrEmpty(serializationMode))
             {
-                // The first lookup passes true and the second false; the false lookup is consulted
-                // only when the first returns null or empty.
-                serializationMode = WorkflowConfiguration.LookupMetadata(dataPage.WorkflowTemplate, dataPage.WorkflowMetaData.PageType, null, this.Location, "SerializationMode", false);
+                // The first lookup passes the placeholder type and the second none; the second is
+                // consulted only when the first returns null or empty.
+                serializationMode = WorkflowConfiguration.LookupMetadata(dataPage.WorkflowTemplate, dataPage.WorkflowMetaData.PageType, null, this.Location, WorkflowConfiguration.DataTypeSerializationMode, false);
             }
 
             // Did we find anything?
