@@ -89,7 +89,7 @@ namespace VALNOLIA.SharePoint.Workflow.Example
             new FeatureReceiver().FeatureActivated(new SPFeatureReceiverProperties { Feature = new SPFeature(Site) });
         }
 
-        /// <summary>The address of each job's page for the seeded data.</summary>
+        /// <summary>The address of each example page for the seeded data.</summary>
         public static string[] Addresses()
         {
             string list = "List=" + Documents.ID.ToString("B").ToUpperInvariant();

@@ -44,9 +44,9 @@ namespace VALNOLIA.SharePoint.Workflow.Tests
             Assert.Contains("Saving the association...", done.Text);
             string saved = _site.Call(() =>
             {
-                var a = ExampleSite.Documents.WorkflowAssociations.Single(x => x.Name == "Contract approval");
-                var data = ConfigurationData.CreateUsingStringData(a.AssociationData).GetTypedData<ApprovalSettings>();
-                return string.Join("|", a.TaskListTitle, a.HistoryListId == ExampleSite.History.ID, a.AllowManual, a.AutoStartChange, a.AutoStartCreate, data.Approver, data.Days);
+                var association = ExampleSite.Documents.WorkflowAssociations.Single(x => x.Name == "Contract approval");
+                var data = ConfigurationData.CreateUsingStringData(association.AssociationData).GetTypedData<ApprovalSettings>();
+                return string.Join("|", association.TaskListTitle, association.HistoryListId == ExampleSite.History.ID, association.AllowManual, association.AutoStartChange, association.AutoStartCreate, data.Approver, data.Days);
             });
             Assert.Matches(@"^Approval Tasks\d*\|True\|True\|True\|False\|lawyer\|9$", saved);
         }
@@ -86,8 +86,8 @@ namespace VALNOLIA.SharePoint.Workflow.Tests
 
             Assert.Equal("Tasks|Workflow History|True", _site.Call(() =>
             {
-                var a = ExampleSite.Web.AvailableContentTypes[ExampleSite.DocumentTypeId].WorkflowAssociations.Single(x => x.Name == "Document approval");
-                return a.TaskListTitle + "|" + a.HistoryListTitle + "|" + ExampleSite.Documents.ContentTypes.First().WorkflowAssociations.Contains(a.Id);
+                var association = ExampleSite.Web.AvailableContentTypes[ExampleSite.DocumentTypeId].WorkflowAssociations.Single(x => x.Name == "Document approval");
+                return association.TaskListTitle + "|" + association.HistoryListTitle + "|" + ExampleSite.Documents.ContentTypes.First().WorkflowAssociations.Contains(association.Id);
             }));
 
             string listUrl = "/_layouts/WSS3Workflow/AssociationFormHost.aspx?List=" + _site.Call(DocumentsId) + "&ctype=" + _site.Call(() => ExampleSite.Documents.ContentTypes.First().Id.ToString());
